@@ -93,9 +93,9 @@ namespace UnityEngine
             Input.BeginFrame();
 
             var behaviours = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
-            foreach (var behaviour in behaviours.Where(b => b.gameObject.activeInHierarchy && started.Add(b)))
+            foreach (var behaviour in behaviours)
             {
-                Call(behaviour, "Start");
+                if (behaviour.gameObject.activeInHierarchy && started.Add(behaviour)) Call(behaviour, "Start");
             }
             foreach (var behaviour in behaviours.Where(b => b.gameObject.activeInHierarchy))
             {
