@@ -1,6 +1,5 @@
 // Stand-in for DOTween: a linear float tween, moved by the stand-in engine's frame loop
 // (real DOTween moves its tweens from a hidden MonoBehaviour of its own).
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
