@@ -8,7 +8,8 @@ using TMPro;
 /// Drives one patient visit in three phases: the opening dialogue advanced by clicks, the
 /// investigation handled by ObjectInteractionManager, and the ending once ListChecker reports one
 /// remaining diagnosis. isInStartDialogue and isInEndDialogue select what Update handles. While
-/// both are false, Update does nothing and input belongs to the interaction manager.
+/// both are false, Update does nothing: input belongs to the interaction manager, and after the
+/// click that starts the pills and the fade, to nothing.
 /// </summary>
 public class GameplayLoopManager : MonoBehaviour
 {
@@ -156,6 +157,7 @@ public class GameplayLoopManager : MonoBehaviour
             // follow-up, from skipping the doctor's verdict.
             if (Time.time - endTime > 2.0f && Input.GetMouseButtonDown(0))
             {
+                isInEndDialogue = false;
                 _DocTextOverlay.SetActive(false);
                 // Three coroutines of three doses each give nine pills. They run side by side, so
                 // all are spawned within 0.3 to 1.2 seconds of the click.
