@@ -78,7 +78,7 @@ public class GameplayLoopManager : MonoBehaviour
 
     void SetupNewLevel(int level)
     {
-        var pat = Instantiate(PATIENT_OBJECT);
+        Instantiate(PATIENT_OBJECT);
 
         isInEndDialogue = false;
 
