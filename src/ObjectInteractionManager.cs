@@ -28,9 +28,9 @@ public class ObjectInteractionManager : MonoBehaviour
         diseaseOverview.SetActive(false);
         isCurrentlyActive = false;
         currentMouseOver = 0;
-        foreach (var _b in BOOK_MOUSEOVERS)
+        foreach (var bookMouseOver in BOOK_MOUSEOVERS)
         {
-            _b.SetActive(false);
+            bookMouseOver.SetActive(false);
         }
     }
 
@@ -111,16 +111,16 @@ public class ObjectInteractionManager : MonoBehaviour
     {
         // Matched 1-based: element 0 lights for currentMouseOver 1, and 0 lights none.
         int curI = 1;
-        foreach (var _b in BOOK_MOUSEOVERS)
+        foreach (var bookMouseOver in BOOK_MOUSEOVERS)
         {
             if (currentMouseOver != curI)
             {
-                _b.SetActive(false);
+                bookMouseOver.SetActive(false);
 
             }
             else
             {
-                _b.SetActive(true);
+                bookMouseOver.SetActive(true);
             }
 
             curI++;
